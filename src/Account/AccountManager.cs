@@ -335,7 +335,7 @@ public class AccountManager : DomainService
         // as the root. Example: a parent at depth 2 with root R gives the child root R and depth
         // 3.
         entity.ApplyHierarchy(
-            parentRootId: parent.RootId == Guid.Empty ? parent.Id : parent.RootId,
+            rootId: parent.RootId == Guid.Empty ? parent.Id : parent.RootId,
             depth: parent.Depth + 1);
     }
 

@@ -23,13 +23,13 @@ namespace RenneVel.GeneralLedger.Ledger
         {
             var query = await Repository.GetQueryableAsync();
 
-            // Once any account id is given, rows whose AccountId is null are dropped. The HasValue
+            // Once any account id is given, rows whose account has no ParentId are dropped. The HasValue
             // test runs first, so the Guid cast only ever sees a row that has a value.
             if (args.AccountIds != null && args.AccountIds.Length > 0)
                 query = query.Where(
                     x =>
-                        x.AccountId.HasValue
-                        && args.AccountIds.Contains((Guid)x.AccountId)
+                        x.Account.ParentId.HasValue
+                        && args.AccountIds.Contains((Guid)x.Account.ParentId)
                 );
 
             // An empty or null sub-account array adds no filter at all; it does not mean "match
@@ -37,17 +37,17 @@ namespace RenneVel.GeneralLedger.Ledger
             if (args.SubAccountIds != null && args.SubAccountIds.Length > 0)
                 query = query.Where(
                     x =>
-                        args.SubAccountIds.Contains(x.ChildAccountId)
+                        args.SubAccountIds.Contains(x.Account.AccountId)
                 );
 
             // Both bounds are inclusive and compare full date-times, so an EndDate at midnight
             // excludes rows stamped later on that same day.
             if (args.StartDate.HasValue && args.EndDate.HasValue)
-                query = query.Where(x => x.RequestDate >= args.StartDate && x.RequestDate <= args.EndDate);
+                query = query.Where(x => x.Journal.RequestDate >= args.StartDate && x.Journal.RequestDate <= args.EndDate);
             else if (args.StartDate.HasValue)
-                query = query.Where(x => x.RequestDate >= args.StartDate);
+                query = query.Where(x => x.Journal.RequestDate >= args.StartDate);
             else if (args.EndDate.HasValue)
-                query = query.Where(x => x.RequestDate <= args.EndDate);
+                query = query.Where(x => x.Journal.RequestDate <= args.EndDate);
             return Result.Ok(query);
         }
     }

@@ -1,0 +1,7 @@
+namespace RenneVel.GeneralLedger;
+
+public enum AccountDefaultTypeEnum : byte
+{
+    Debit,
+    Credit
+}

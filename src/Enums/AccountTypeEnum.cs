@@ -1,0 +1,10 @@
+namespace RenneVel.GeneralLedger;
+
+public enum AccountTypeEnum
+{
+    Asset,
+    Liability,
+    Equity,
+    Revenue,
+    Expense
+}

@@ -1,0 +1,6 @@
+namespace RenneVel.GeneralLedger;
+
+public enum DepreciationMethodEnum
+{
+    StraightLineMonthly
+}

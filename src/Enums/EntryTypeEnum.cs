@@ -1,0 +1,7 @@
+namespace RenneVel.GeneralLedger;
+
+public enum EntryTypeEnum
+{
+    Manual,
+    System
+}

@@ -1,0 +1,9 @@
+namespace RenneVel.GeneralLedger;
+
+public enum ExpenseSettlementTypeEnum
+{
+    Cash,
+    Cheque,
+    Payable,
+    PettyCash
+}

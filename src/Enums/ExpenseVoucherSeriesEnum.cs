@@ -1,0 +1,8 @@
+namespace RenneVel.GeneralLedger;
+
+public enum ExpenseVoucherSeriesEnum
+{
+    Cash,
+    Cheque,
+    Receipt
+}

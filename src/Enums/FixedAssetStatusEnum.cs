@@ -1,0 +1,8 @@
+namespace RenneVel.GeneralLedger;
+
+public enum FixedAssetStatusEnum
+{
+    Active,
+    FullyDepreciated,
+    Disposed
+}

@@ -1,0 +1,8 @@
+namespace RenneVel.GeneralLedger;
+
+public enum JournalStatusEnum
+{
+    Draft,
+    Posted,
+    Cancelled
+}

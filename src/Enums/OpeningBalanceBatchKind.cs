@@ -1,0 +1,8 @@
+namespace RenneVel.GeneralLedger;
+
+public enum OpeningBalanceBatchKind
+{
+    TrialBalance,
+    CutoverZero,
+    PatientReconciliation
+}

@@ -1,0 +1,7 @@
+namespace RenneVel.GeneralLedger;
+
+public enum OpeningBalanceBatchLineKind
+{
+    GlMapped,
+    RejectedReversalForbidden
+}

@@ -1,0 +1,8 @@
+namespace RenneVel.GeneralLedger;
+
+public enum OpeningBalanceBatchStatus
+{
+    Draft,
+    Posted,
+    Reversed
+}

@@ -1,0 +1,8 @@
+namespace RenneVel.GeneralLedger;
+
+public enum PayableOriginEnum
+{
+    Manual,
+    Expense,
+    Procurement
+}

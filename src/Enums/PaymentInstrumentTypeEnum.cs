@@ -1,0 +1,9 @@
+namespace RenneVel.GeneralLedger;
+
+public enum PaymentInstrumentTypeEnum
+{
+    Cash,
+    BankTransfer,
+    Cheque,
+    Wallet
+}
