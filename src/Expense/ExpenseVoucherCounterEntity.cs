@@ -26,4 +26,14 @@ public class ExpenseVoucherCounterEntity : Entity<Guid>, IMultiTenant
     private ExpenseVoucherCounterEntity()
     {
     }
+
+    /// <summary>The counter of one tenant, branch, fiscal year and series, before its first value.</summary>
+    internal ExpenseVoucherCounterEntity(Guid id, Guid? tenantId, Guid branchId, int fiscalYear, ExpenseVoucherSeriesEnum series)
+        : base(id)
+    {
+        TenantId = tenantId;
+        BranchId = branchId;
+        FiscalYear = fiscalYear;
+        Series = series;
+    }
 }
