@@ -5,8 +5,11 @@ using Microsoft.Extensions.Logging;
 using RenneVel.GeneralLedger.Account;
 using RenneVel.GeneralLedger.Args.Account;
 using RenneVel.GeneralLedger.EntityFrameworkCore;
+using RenneVel.GeneralLedger.Args.Journal;
 using RenneVel.GeneralLedger.Journal;
 using Volo.Abp;
+using Volo.Abp.Domain.Entities;
+using Volo.Abp.Domain.Repositories;
 using Volo.Abp.EventBus;
 using Volo.Abp.Modularity;
 
@@ -80,6 +83,35 @@ public abstract class GeneralLedgerTestBase : IDisposable
         Assert.True(result.IsSuccess, string.Join("; ", result.Errors.Select(e => e.Message)));
         return result.Value;
     }
+
+    protected async Task<AccountEntity> CreateSystemAccountAsync(string identifier, AccountEntity? parent = null,
+        AccountTypeEnum type = AccountTypeEnum.Asset)
+    {
+        var entity = AccountEntity.Create(new CreateAccountArgs
+        {
+            Id = Guid.NewGuid(), Code = identifier, ParentId = parent?.Id, ArabicName = identifier,
+            EnglishName = identifier, AccountType = type, CurrencyName = "EGP", CurrencyCode = "EGP"
+        });
+        entity.UpdateIdentifier(identifier);
+        return (await Get<AccountManager>().CreateAsync(entity)).Value;
+    }
+
+    protected static JournalEntity Journal(Guid accountId, decimal debit = 0m, decimal credit = 0m, DateTime? date = null)
+        => JournalEntity.Create(new CreateJournalArgs
+        {
+            Id = Guid.NewGuid(), AccountId = accountId, Debit = debit, Credit = credit, ExchangeRate = 1m,
+            RequestDate = date ?? new DateTime(2025, 1, 15)
+        });
+
+    /// <summary>Reads an entity back through a repository of a new scope, as stored in SQLite.</summary>
+    protected async Task<TEntity> ReloadAsync<TEntity>(Guid id) where TEntity : Entity<Guid>
+    {
+        using var scope = _application.ServiceProvider.CreateScope();
+        return await scope.ServiceProvider.GetRequiredService<IRepository<TEntity, Guid>>().GetAsync(id);
+    }
+
+    protected Task<TEntity> InsertAsync<TEntity>(TEntity entity) where TEntity : Entity<Guid>
+        => Get<IRepository<TEntity, Guid>>().InsertAsync(entity, autoSave: true);
 
     public void Dispose()
     {
