@@ -257,14 +257,15 @@ public class AccountChangeGuard : DomainService
 
     /// <summary>
     /// Walks up the ParentId chain from candidateId, one lookup per step, and returns true if
-    /// ancestorId is reached, including when candidateId is ancestorId itself. It visits at most
-    /// MaxAccountLevels + 1 accounts (six) and returns false past that, on a missing parent, or at
-    /// a root.
+    /// ancestorId is reached, including when candidateId is ancestorId itself. It walks the whole
+    /// chain, since relocation has no depth limit, and returns false on a missing parent, at a
+    /// root, or on an account it has already visited.
     /// </summary>
     private async Task<bool> IsDescendantAsync(Guid candidateId, Guid ancestorId)
     {
+        var visited = new HashSet<Guid>();
         var current = await AccountRepository.FindAsync(candidateId);
-        for (int hops = 0; current != null && hops <= MaxAccountLevels; hops++)
+        while (current != null && visited.Add(current.Id))
         {
             if (current.Id == ancestorId)
                 return true;

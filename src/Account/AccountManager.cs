@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Channels;
 using Volo.Abp;
 using Volo.Abp.Data;
+using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Domain.Services;
 using RenneVel.GeneralLedger.ChartOfAccount;
@@ -46,14 +47,14 @@ public class AccountManager : DomainService
 
     public async Task<Result<AccountEntity>> GetAsync(Guid id)
     {
-        // Any exception from the repository lookup, not only a missing row, becomes the same
-        // "Account not found" failure.
+        // A missing row becomes the "Account not found" failure; any other error from the
+        // lookup reaches the caller.
         try
         {
             var entity = await AccountRepository.GetAsync(id);
             return Result.Ok(entity);
         }
-        catch (Exception ex)
+        catch (EntityNotFoundException)
         {
             return Result.Fail("Account not found");
         }

@@ -221,7 +221,8 @@ public class FixedAssetEntity : FullAuditedAggregateRoot<Guid>, IMultiTenant, IH
     /// <summary>
     /// The next monthly straight-line charge: DepreciableBase / UsefulLifeMonths, capped by what
     /// remains so cumulative depreciation never exceeds the base. Zero once fully depreciated.
-    /// Money rounds to 2dp away from zero; the final period takes only what remains.
+    /// Money rounds to 2dp away from zero, and to no less than 0.01; the final period takes all
+    /// that remains, including the cents that rounding down left over the useful life.
     /// </summary>
     public decimal NextDepreciationAmount()
     {
@@ -230,9 +231,11 @@ public class FixedAssetEntity : FullAuditedAggregateRoot<Guid>, IMultiTenant, IH
         var remaining = RemainingDepreciableAmount;
         if (remaining <= 0m) return 0m;
 
-        // Example: a base of 1000 over 3 months gives 333.33 per month. After two charges 333.34
-        // remains, so the third charge is 333.33 and a fourth charge of 0.01 follows.
-        var monthly = Math.Round(DepreciableBase / UsefulLifeMonths, 2, MidpointRounding.AwayFromZero);
+        // Example: a base of 1000 over 3 months gives 333.33 per month and a residual of 0.01.
+        // After two charges 333.34 remains, so the third and final charge is 333.34.
+        var monthly = Math.Max(0.01m, Math.Round(DepreciableBase / UsefulLifeMonths, 2, MidpointRounding.AwayFromZero));
+        var residual = DepreciableBase - monthly * UsefulLifeMonths;
+        if (remaining - monthly <= residual) return remaining;
         // The cap means the charge never pushes cumulative depreciation past DepreciableBase.
         return Math.Min(monthly, remaining);
     }

@@ -167,6 +167,15 @@ public class AccountTests : GeneralLedgerTestBase
         var relocated = await Manager.RelocateAsync(system, "R-1", "ar", "Receptionists", root.Id, isPostable: false);
         Assert.Equal((root.Id, 1, false), (relocated.Value.ParentId, relocated.Value.Depth, relocated.Value.IsPostable));
         Assert.True((await Manager.RelocateAsync(node, "1", "ar", "en", leaf.Id, true)).IsFailed);
+        var top = await CreateAccountAsync("T");
+        var deep = top;
+        foreach (var code in new[] { "T1", "T2", "T3", "T4" })
+            deep = await CreateAccountAsync(code, deep);
+        var upper = await CreateAccountAsync("U");
+        var bottom = await CreateAccountAsync("U2", await CreateAccountAsync("U1", upper));
+        await Manager.RelocateAsync(upper, "U", "ar", "en", deep.Id, true);
+        Assert.Equal(7, bottom.Depth);
+        Assert.Equal("An account cannot be placed under itself or under one of its own sub-accounts.", Message(await Manager.RelocateAsync(top, "T", "ar", "en", bottom.Id, true)));
 
         var parkRoot = await CreateSystemAccountAsync("CoaParkAsset");
         var parked = await Manager.ParkAsync(parkRoot, node);

@@ -58,16 +58,20 @@ public class EntityRuleTests : GeneralLedgerTestBase
         var asset = FixedAssetEntity.Create(new CreateFixedAssetArgs { Id = Guid.NewGuid(), Code = "FA1", Name = "Laptop", CategoryId = category.Id, Cost = 1000m, UsefulLifeMonths = 3, AcquisitionDate = new DateTime(2025, 1, 20), AcquisitionJournalId = Guid.NewGuid() });
         Assert.Equal(new DateTime(2025, 2, 1), asset.FirstDepreciationPeriod());
         var charges = new List<decimal>();
-        for (var month = 0; month < 4; month++)
+        for (var month = 0; month < 3; month++)
         {
             var amount = asset.NextDepreciationAmount();
             charges.Add(amount);
             asset.RecordDepreciation(amount);
             await InsertAsync(FixedAssetDepreciationEntity.Create(new CreateFixedAssetDepreciationArgs { Id = Guid.NewGuid(), FixedAssetId = asset.Id, Amount = amount, Year = 2025, Month = month + 2 }));
         }
-        Assert.Equal(new[] { 333.33m, 333.33m, 333.33m, 0.01m }, charges);
+        Assert.Equal(new[] { 333.33m, 333.33m, 333.34m }, charges);
         Assert.Equal(FixedAssetStatusEnum.FullyDepreciated, asset.Status);
-        Assert.Equal(4, await Get<IRepository<FixedAssetDepreciationEntity, Guid>>().GetCountAsync());
+        Assert.Equal(3, await Get<IRepository<FixedAssetDepreciationEntity, Guid>>().GetCountAsync());
+        var tiny = FixedAssetEntity.Create(new CreateFixedAssetArgs { Id = Guid.NewGuid(), Code = "FA3", Name = "Pen", Cost = 0.05m, UsefulLifeMonths = 12, AcquisitionJournalId = Guid.NewGuid() });
+        for (var month = 0; month < 12; month++)
+            tiny.RecordDepreciation(tiny.NextDepreciationAmount());
+        Assert.Equal((FixedAssetStatusEnum.FullyDepreciated, 0.05m), (tiny.Status, tiny.AccumulatedDepreciation));
 
         asset.MarkDisposed(new DateTime(2025, 9, 1), Guid.NewGuid());
         await InsertAsync(asset);
