@@ -30,16 +30,12 @@ public class ledgerDataSeederContributor : IDataSeedContributor, ITransientDepen
     private IRepository<CurrencyEntity, Guid> CurrencyRepository;
     private IRepository<AccountEntity, Guid> AccountRepository;
 
-    /// <summary>
-    /// The parameters bind by position: the first fills the default-type repository and the second
-    /// the account-type repository, whatever their names say.
-    /// </summary>
-    public ledgerDataSeederContributor(IRepository<AccountDefaultTypeEnumEntity, byte> genderEnumRepository,
-        IRepository<AccountTypeEnumEntity, int> slideStatusEnumRepository,
+    public ledgerDataSeederContributor(IRepository<AccountDefaultTypeEnumEntity, byte> accountDefaultTypeEnumRepository,
+        IRepository<AccountTypeEnumEntity, int> accountTypeEnumRepository,
         IRepository<CurrencyEntity, Guid> currencyRepository, IRepository<AccountEntity, Guid> accountRepository)
     {
-        AccountDefaultTypeEnumRepository = genderEnumRepository;
-        AccountTypeEnumRepository = slideStatusEnumRepository;
+        AccountDefaultTypeEnumRepository = accountDefaultTypeEnumRepository;
+        AccountTypeEnumRepository = accountTypeEnumRepository;
         CurrencyRepository = currencyRepository;
         AccountRepository = accountRepository;
     }

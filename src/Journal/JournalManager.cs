@@ -14,18 +14,14 @@ using Volo.Abp.EventBus.Local;
 
 namespace RenneVel.GeneralLedger.Journal;
 
-/// <summary>
-/// Despite its name, the accountRepository parameter supplies the journal repository;
-/// generalLedgerAccountRepository is the account lookup.
-/// </summary>
 public class JournalManager(
-    IRepository<JournalEntity, Guid> accountRepository,
-    IRepository<GeneralLedger.Account.AccountEntity, Guid> generalLedgerAccountRepository,
+    IRepository<JournalEntity, Guid> journalRepository,
+    IRepository<GeneralLedger.Account.AccountEntity, Guid> accountRepository,
     ILocalEventBus localEventBus,
     IStringLocalizer<GeneralLedgerResource> localizer) : IJournalManager
 {
-    private readonly IRepository<JournalEntity, Guid> JournalRepository = accountRepository;
-    private readonly IRepository<GeneralLedger.Account.AccountEntity, Guid> AccountRepository = generalLedgerAccountRepository;
+    private readonly IRepository<JournalEntity, Guid> JournalRepository = journalRepository;
+    private readonly IRepository<GeneralLedger.Account.AccountEntity, Guid> AccountRepository = accountRepository;
     private readonly ILocalEventBus LocalEventBus = localEventBus;
     private readonly IStringLocalizer<GeneralLedgerResource> Localizer = localizer;
 
