@@ -104,11 +104,9 @@ public class AccountChangeGuard : DomainService
         if (parent == null)
             return Result.Fail(Localizer["ChartOfAccountsParentNotFound"].Value);
 
-        var maxLevels = MaxAccountLevels;
-
         // This fails fast, with the plain max-depth message, before the more expensive tree walks.
         // The later height check repeats this test with the subtree height added.
-        if (parent.Depth + 2 > maxLevels)
+        if (parent.Depth + 2 > MaxAccountLevels)
             return Result.Fail(Localizer["ChartOfAccountsMaxDepthExceeded"].Value);
 
         if (parent.AccountType != entity.AccountType)
@@ -122,7 +120,7 @@ public class AccountChangeGuard : DomainService
         // Example: with the parent at Depth 2, a subtree of height 1 gives 2 + 2 + 1 = 5 and
         // passes, while a subtree of height 2 gives 6 and fails.
         var subtreeHeight = await GetSubtreeHeightAsync(entity.Id);
-        if (parent.Depth + 2 + subtreeHeight > maxLevels)
+        if (parent.Depth + 2 + subtreeHeight > MaxAccountLevels)
             return Result.Fail(Localizer["ChartOfAccountsMoveWouldExceedMaxDepth"].Value);
 
         return Result.Ok();

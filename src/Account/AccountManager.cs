@@ -195,10 +195,10 @@ public class AccountManager : DomainService
 
         // A null argument keeps the current value, so this method can never clear a field to null.
         entity.Code = args.Code ?? entity.Code;
-        entity.ParentId = args.ParentId != null ? args.ParentId : entity.ParentId; // Use new value if provided, otherwise keep existing
+        entity.ParentId = args.ParentId ?? entity.ParentId; // Use new value if provided, otherwise keep existing
         entity.ArabicName = args.ArabicName ?? entity.ArabicName;
         entity.EnglishName = args.EnglishName ?? entity.EnglishName;
-        entity.DefaultType = args.DefaultType != null ? args.DefaultType.GetValueOrDefault() : entity.DefaultType;
+        entity.DefaultType = args.DefaultType ?? entity.DefaultType;
 
         // With no forced restamp, descendants are restamped only when the recomputed root or depth
         // differs from the old one.

@@ -78,7 +78,7 @@ public class JournalManager(
             var createdEntity = await CreateAsync(entity);
             results.Add(createdEntity.ValueOrDefault);
         }
-        return Result.Ok(results.ToList());
+        return Result.Ok(results);
     }
     public async Task<Result<IQueryable<JournalEntity>>> CreateFilteredQuery(JournalCreateFilteredQueryArgs? args)
     {
@@ -94,6 +94,6 @@ public class JournalManager(
             query = query.WhereIf(args.StartDate != null, x => x.RequestDate >= args.StartDate);
             query = query.WhereIf(args.EndDate != null, x => x.RequestDate <= args.EndDate);
         }
-        return Result.Ok(query.AsQueryable());
+        return Result.Ok(query);
     }
 }
